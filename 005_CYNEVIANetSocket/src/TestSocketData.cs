@@ -1,0 +1,7 @@
+namespace CYNEVIA.Net.Socket
+{
+    public class TestSocketData
+    {
+        public string Name { get; set; }
+    }
+}
