@@ -1,0 +1,8 @@
+namespace CYNEVIA.DeviceLink.Common
+{
+    public enum ResultCode
+    {
+        success = 0,
+        failed = 1
+    }
+}
