@@ -4,19 +4,20 @@ using System.Configuration;
 namespace CYNEVIA.DeviceLink.Common
 {
     /// <summary>
-    /// appSettings of the running program's .config file.
+    /// appSettings of the running program's .config file, read afresh on every call so that a
+    /// value just set is seen.
     /// </summary>
     public static class ConfigurationHelper
     {
         public static string GetConfigValue(string key, string defaultValue)
         {
-            return ConfigurationManager.AppSettings[key] ?? defaultValue;
+            KeyValueConfigurationElement setting = Open().AppSettings.Settings[key];
+            return setting == null ? defaultValue : setting.Value;
         }
 
         public static void SetConfigValue(string key, string value)
         {
-            ExeConfigurationFileMap map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            System.Configuration.Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            System.Configuration.Configuration config = Open();
             KeyValueConfigurationCollection settings = config.AppSettings.Settings;
             if (settings[key] == null)
             {
@@ -27,7 +28,12 @@ namespace CYNEVIA.DeviceLink.Common
                 settings[key].Value = value;
             }
             config.Save(ConfigurationSaveMode.Modified);
-            ConfigurationManager.RefreshSection("appSettings");
+        }
+
+        private static System.Configuration.Configuration Open()
+        {
+            ExeConfigurationFileMap map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
         }
     }
 }
