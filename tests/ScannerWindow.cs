@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using IDC_V_Sample;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// frmIDC_V running on its own UI thread against a copy of the sample scanner folder.
+    /// </summary>
+    sealed class ScannerWindow : IDisposable
+    {
+        static readonly string Output = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string Ini = Path.Combine(Output, "ini", "sysSetup.ini");
+        public readonly string Scanner = Path.Combine(Path.GetTempPath(), "scanner-" + Guid.NewGuid().ToString("N"));
+        public frmIDC_V Form;
+        readonly Thread ui;
+        Exception failure;
+
+        public ScannerWindow(bool hasScanner = true, bool connect = true, bool card = true, bool resetSettings = true)
+        {
+            Directory.SetCurrentDirectory(Output);
+            if (resetSettings) File.Copy(Path.Combine(Output, "shipped", "sysSetup.ini"), Ini, true);
+            Directory.CreateDirectory(Scanner);
+            foreach (string file in Directory.GetFiles(Path.Combine(Output, "scanner")))
+                File.Copy(file, Path.Combine(Scanner, Path.GetFileName(file)));
+            if (!card) File.Delete(Path.Combine(Scanner, "card.txt"));
+            Environment.SetEnvironmentVariable("IDCV_SCANNER", hasScanner ? Scanner : null);
+            Connection.SetValue(null, false); // as at the program's start
+            var shown = new ManualResetEventSlim();
+            ui = new Thread(() =>
+            {
+                Form = new frmIDC_V();
+                Form.Shown += (s, e) => shown.Set();
+                // The auto modes write to txtInfo from their own threads, as the program means
+                // them to; Mono's TextBox can then fail to paint, which is not the job's failure.
+                Application.ThreadException += (s, e) =>
+                {
+                    if (!e.Exception.StackTrace.Contains("TextBoxBase.OnPaintInternal")) failure = failure ?? e.Exception;
+                };
+                Application.Run(Form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.Wait(30000), "the window did not open");
+            if (connect) Click("btnConnect");
+        }
+
+        static readonly FieldInfo Connection = typeof(frmIDC_V).Assembly.GetType("IDC_V_Sample.API").GetField("conn");
+
+        public static bool Connected
+        {
+            get { return (bool)Connection.GetValue(null); }
+        }
+
+        public T Find<T>(string name) where T : Control
+        {
+            return (T)Form.Controls.Find(name, true).Single();
+        }
+
+        public void Do(Action action)
+        {
+            Form.Invoke(action);
+        }
+
+        public T Get<T>(Func<T> read)
+        {
+            return (T)Form.Invoke(read);
+        }
+
+        public void Click(string name)
+        {
+            Do(() => Find<Button>(name).PerformClick());
+        }
+
+        public string Info
+        {
+            get { return Get(() => Find<TextBox>("txtInfo").Text); }
+        }
+
+        public System.Drawing.Image Picture(string name)
+        {
+            return Get(() => Find<PictureBox>(name).Image);
+        }
+
+        public void SetChecked(string name, bool value)
+        {
+            Do(() => Find<CheckBox>(name).Checked = value);
+        }
+
+        /// <summary>
+        /// Presses a button and answers each modal message box it opens with the next answer.
+        /// </summary>
+        public void ClickAnswering(string name, params DialogResult[] answers)
+        {
+            int next = 0;
+            Do(() =>
+            {
+                using (var answering = new System.Windows.Forms.Timer { Interval = 200 })
+                {
+                    answering.Tick += (s, e) =>
+                    {
+                        Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible);
+                        if (box != null && next < answers.Length) box.DialogResult = answers[next++];
+                    };
+                    answering.Start();
+                    Find<Button>(name).PerformClick();
+                }
+            });
+            Assert.Equal(answers.Length, next);
+        }
+
+        public void PlaceCard(bool present)
+        {
+            string card = Path.Combine(Scanner, "card.txt");
+            if (present) File.Copy(Path.Combine(Output, "scanner", "card.txt"), card, true);
+            else File.Delete(card);
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(100);
+            Assert.True(condition(), "timed out");
+        }
+
+        public void Dispose()
+        {
+            if (!Form.IsDisposed) Click("btnClose");
+            ui.Join(30000);
+            Directory.Delete(Scanner, true);
+            Assert.Null(failure);
+        }
+    }
+}
