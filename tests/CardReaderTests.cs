@@ -39,9 +39,14 @@ namespace Tests
         {
             Configuration.ComPort4PrineTo = (byte)ports[1];
             ReaderOn(ports[1]);
-            var result = new ELDETIACardHelper().ReadCard();
-            Assert.Equal(0, result.Code);
-            Assert.Equal("A1B2C3D4", result.Result);
+            var reader = new ELDETIACardHelper();
+            string beeps = StandardError.Capture(() =>
+            {
+                Assert.Equal("A1B2C3D4", reader.ReadCard().Result);
+                Assert.Equal("读取成功", reader.ReadCard().Msg);
+            });
+            // once for a new card, three times for the same card again
+            Assert.Equal($"PrineTo COM{ports[1]}: beep\nPrineTo COM{ports[1]}: beep beep beep\n", beeps);
         }
 
         [Fact]

@@ -235,8 +235,15 @@ namespace Tests
                 Assert.StartsWith("Success.\r\n\r\n05.01-20200101-0000123456-1234567890", window.Info);
                 window.Click("btnReadVIDPID");
                 Assert.Equal("Success.\r\n\r\nvid = 1155\r\npid = 22352", window.Info);
-                window.Click("btnNotify");
-                Assert.Equal("", window.Info);
+            }
+        }
+
+        [Fact]
+        public void BeepsTheDevice()
+        {
+            using (var window = new ScannerWindow())
+            {
+                Assert.Equal("ScanDll: beep (200 ms)\n", StandardError.Capture(() => window.Click("btnNotify")));
             }
         }
 

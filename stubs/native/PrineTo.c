@@ -8,7 +8,6 @@
 
 static int return_result = -1;
 static uint16_t return_value[256];
-static int opened_com = -1;
 
 static int reader_port(void)
 {
@@ -16,30 +15,24 @@ static int reader_port(void)
     return port && *port ? atoi(port) : -1;
 }
 
-static void set_value(const char *text, int utf16)
+/* The card number as a UTF-16 string; empty when there is no text to give. */
+static void set_value(const char *text)
 {
     memset(return_value, 0, sizeof return_value);
-    if (utf16) {
-        for (size_t i = 0; text[i] && i < 255; i++)
-            return_value[i] = (unsigned char)text[i];
-    } else {
-        strncpy((char *)return_value, text, sizeof return_value - 1);
-    }
+    for (size_t i = 0; text[i] && i < 255; i++)
+        return_value[i] = (unsigned char)text[i];
 }
 
 int JSIS2_Init(unsigned char com)
 {
     return_result = com == reader_port() ? 0 : 1;
-    if (return_result == 0)
-        opened_com = com;
-    set_value("", 0);
+    set_value("");
     return return_result;
 }
 
 void JSIS2_Release(unsigned char com)
 {
-    if (opened_com == com)
-        opened_com = -1;
+    /* the stand-in holds nothing open between calls */
 }
 
 int JSIS2_GetIDNO(unsigned char com)
@@ -47,13 +40,13 @@ int JSIS2_GetIDNO(unsigned char com)
     const char *card = getenv("PRINETO_CARD");
     if (com != reader_port()) {
         return_result = 2;
-        set_value("", 1);
+        set_value("");
     } else if (!card || !*card) {
         return_result = 3;
-        set_value("", 1);
+        set_value("");
     } else {
         return_result = 0;
-        set_value(card, 1);
+        set_value(card);
     }
     return return_result;
 }
