@@ -106,10 +106,10 @@ static void fill_field(const char *key, const char *value, void *rst)
             strncpy((char *)rst + fields[i].offset, value, fields[i].size - 1);
 }
 
-static int read_fields(const char *file, SYSCAN_RST *rst)
+static void read_fields(const char *file, SYSCAN_RST *rst)
 {
     memset(rst, 0, sizeof *rst);
-    return each_value(file, fill_field, rst);
+    each_value(file, fill_field, rst);
 }
 
 /* Writes the card image (comp 1: IR gray, 3: white light) or the holder's photo as a BMP to
@@ -138,6 +138,25 @@ static int card_state(void)
     if (!*scanner)
         return NO_SCANNER;
     return exists("card.txt") ? OK : NO_CARD;
+}
+
+/* The card's image (comp 1: IR gray, 3: white light), no larger than the glass; NULL, with the
+ * reason in state, when there is none. */
+static unsigned char *load_card(int comp, int *width, int *height, int *state)
+{
+    int n;
+    unsigned char *pixels;
+    if ((*state = card_state()) != OK)
+        return NULL;
+    pixels = stbi_load(file_path("card.png"), width, height, &n, comp);
+    if (!pixels) {
+        *state = IMAGE_ERROR;
+    } else if (*width > GLASS_WIDTH || *height > GLASS_HEIGHT) {
+        stbi_image_free(pixels);
+        pixels = NULL;
+        *state = TOO_SMALL;
+    }
+    return pixels;
 }
 
 static int recognise(int card_type, SYSCAN_RST *rst)
@@ -191,18 +210,12 @@ int IO_GetIDImage_File(int image_type, int card_type, int compress, const char *
 
 int IO_GetIDImage_Buff(int image_type, int card_type, unsigned char *buffer, int *width, int *height)
 {
-    int n, comp = comp_of(image_type), state = card_state();
-    unsigned char *pixels;
-    if (state != OK)
-        return state;
-    pixels = stbi_load(file_path("card.png"), width, height, &n, comp);
-    if (!pixels)
-        return IMAGE_ERROR;
-    if (*width > GLASS_WIDTH || *height > GLASS_HEIGHT)
-        state = TOO_SMALL;
-    else
+    int comp = comp_of(image_type), state;
+    unsigned char *pixels = load_card(comp, width, height, &state);
+    if (pixels) {
         memcpy(buffer, pixels, (size_t)*width * *height * comp);
-    stbi_image_free(pixels);
+        stbi_image_free(pixels);
+    }
     return state;
 }
 
@@ -227,30 +240,23 @@ int IO_IdentifyCard_File(const char *file, int card_type, const char *photo, SYS
  * 24-bit RGB. */
 int IO_CaptureImage(unsigned char *ir, int ir_size, unsigned char *wh, int wh_size)
 {
-    int w, h, n, state = card_state();
-    unsigned char *pixels;
-    if (state != OK)
-        return state;
+    int w, h, state;
+    unsigned char *gray, *color;
     if (ir_size < GLASS_WIDTH * GLASS_HEIGHT || wh_size < GLASS_WIDTH * GLASS_HEIGHT * 3)
         return TOO_SMALL;
-    pixels = stbi_load(file_path("card.png"), &w, &h, &n, 3);
-    if (!pixels)
-        return IMAGE_ERROR;
-    if (w > GLASS_WIDTH || h > GLASS_HEIGHT) {
-        stbi_image_free(pixels);
-        return TOO_SMALL;
-    }
+    if (!(gray = load_card(1, &w, &h, &state)))
+        return state;
+    color = load_card(3, &w, &h, &state);
     memset(ir, 0, GLASS_WIDTH * GLASS_HEIGHT);
     memset(wh, 0, GLASS_WIDTH * GLASS_HEIGHT * 3);
-    for (int y = 0; y < h; y++)
-        for (int x = 0; x < w; x++) {
-            const unsigned char *p = pixels + ((size_t)y * w + x) * 3;
-            size_t at = (size_t)(y + (GLASS_HEIGHT - h) / 2) * GLASS_WIDTH + x + (GLASS_WIDTH - w) / 2;
-            memcpy(wh + at * 3, p, 3);
-            ir[at] = (unsigned char)((p[0] * 77 + p[1] * 150 + p[2] * 29) >> 8);
-        }
-    stbi_image_free(pixels);
-    return OK;
+    for (int y = 0; color && y < h; y++) {
+        size_t at = (size_t)(y + (GLASS_HEIGHT - h) / 2) * GLASS_WIDTH + (GLASS_WIDTH - w) / 2;
+        memcpy(ir + at, gray + (size_t)y * w, w);
+        memcpy(wh + at * 3, color + (size_t)y * w * 3, (size_t)w * 3);
+    }
+    stbi_image_free(gray);
+    stbi_image_free(color);
+    return state;
 }
 
 /* Cuts the card back out of a glass image: the box around every pixel that is not black. */
