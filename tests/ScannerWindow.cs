@@ -34,19 +34,22 @@ namespace Tests
             var shown = new ManualResetEventSlim();
             ui = new Thread(() =>
             {
-                Form = new frmIDC_V();
-                Form.Shown += (s, e) => shown.Set();
-                // The auto modes write to txtInfo from their own threads, as the program means
-                // them to; Mono's TextBox can then fail to paint, which is not the job's failure.
-                Application.ThreadException += (s, e) =>
+                try
                 {
-                    if (!e.Exception.StackTrace.Contains("TextBoxBase.OnPaintInternal")) failure = failure ?? e.Exception;
-                };
-                Application.Run(Form);
+                    Form = new frmIDC_V();
+                    Form.Shown += (s, e) => shown.Set();
+                    Application.ThreadException += (s, e) => failure = failure ?? e.Exception;
+                    Application.Run(Form);
+                }
+                catch (Exception e)
+                {
+                    failure = failure ?? e;
+                    shown.Set();
+                }
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            Assert.True(shown.Wait(30000), "the window did not open");
+            Assert.True(shown.Wait(30000) && failure == null, "the window did not open: " + (failure == null ? "not shown within 30 s" : failure.ToString()));
             if (connect) Click("btnConnect");
         }
 

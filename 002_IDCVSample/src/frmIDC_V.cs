@@ -114,8 +114,8 @@ namespace IDC_V_Sample
 			this.CheckFolder();
 			// The auto-mode checkboxes stay disabled until btnConnect succeeds.
 			this.SetState(false);
-			// The auto-mode threads write to txtInfo and the picture boxes directly, without
-			// Invoke. This switch stops WinForms from throwing on those cross-thread accesses.
+			// The auto-mode threads hand each read to the UI thread with Invoke, since Mono's
+			// controls are not safe to touch from another thread.
 			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
@@ -1171,6 +1171,7 @@ namespace IDC_V_Sample
 				// the previous poll, so a card left in place is read once. The poll interval is
 				// 100 ms.
 				if (num == 1 && num2 == 0)
+				this.Invoke(new MethodInvoker(delegate
 				{
 					this.txtInfo.Text = "Start to auto recognise....\r\n";
 					string text5 = DateTime.Now.ToString("ddhhmmss");
@@ -1216,7 +1217,7 @@ namespace IDC_V_Sample
 					{
 						this.txtInfo.Text = "IO_GetIDResult " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 					}
-				}
+				}));
 				Thread.Sleep(100);
 				num2 = num;
 			}
@@ -1252,6 +1253,7 @@ namespace IDC_V_Sample
 				if (num == 1)
 				{
 					if (num2 == 0)
+					this.Invoke(new MethodInvoker(delegate
 					{
 						this.txtInfo.Text = "Start to auto RFID ......\r\n\r\n";
 						// The auto chip read forces card type 2 and saves it. SetradioButton then
@@ -1296,7 +1298,7 @@ namespace IDC_V_Sample
 							this.txtInfo.Text = "IO_SSReadCard22 " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 						}
 						array = null;
-					}
+					}));
 				}
 				Thread.Sleep(100);
 				num2 = num;
