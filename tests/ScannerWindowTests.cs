@@ -161,12 +161,14 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void RecognisesFromTheInfraredFile()
+        [Theory]
+        [InlineData("btnIdentifyFile")]    // from the infrared file
+        [InlineData("btnIdentifyBufffer")] // from the image buffer
+        public void RecognisesIntoTheInfraredPicture(string button)
         {
             using (var window = new ScannerWindow())
             {
-                window.Click("btnIdentifyFile");
+                window.Click(button);
                 AssertCardFields(window);
                 AssertCardImage(window.Picture("picIR"));
             }
@@ -183,17 +185,6 @@ namespace Tests
                 window.PlaceCard(false);
                 window.Click("btnWHIdentify");
                 Assert.Equal("IO_GetIDImage_File failed. Error code: 2", window.Info);
-            }
-        }
-
-        [Fact]
-        public void RecognisesFromTheImageBuffer()
-        {
-            using (var window = new ScannerWindow())
-            {
-                window.Click("btnIdentifyBufffer");
-                AssertCardFields(window);
-                AssertCardImage(window.Picture("picIR"));
             }
         }
 

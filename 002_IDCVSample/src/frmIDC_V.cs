@@ -115,7 +115,7 @@ namespace IDC_V_Sample
 			// The auto-mode checkboxes stay disabled until btnConnect succeeds.
 			this.SetState(false);
 			// The auto-mode threads hand each read to the UI thread with Invoke, since Mono's
-			// controls are not safe to touch from another thread.
+			// controls are not safe to touch from another thread; nothing else crosses threads.
 			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
