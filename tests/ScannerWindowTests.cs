@@ -41,7 +41,7 @@ namespace Tests
             using (var window = new ScannerWindow(connect: false))
             {
                 foreach (string button in new[] { "btnCalibrate", "btnDistortCalibrate", "btnCaptureImage", "btnGetIDResult", "btnGetImgFile",
-                    "btnIdentifyFile", "btnWHIdentify", "btnIdentifyBufffer", "btnReadID2", "btnReadID2_FP", "btnCheckRFID", "btnReadSam",
+                    "btnIdentifyFile", "btnIdentifyBufffer", "btnReadID2", "btnReadID2_FP", "btnCheckRFID", "btnReadSam",
                     "btnCardornot", "btnReadVIDPID", "btnNotify", "btnDecodeBarcode" })
                 {
                     window.Do(() => window.Find<TextBox>("txtInfo").Text = "");

@@ -1363,11 +1363,6 @@ namespace IDC_V_Sample
 		//识别证件信息
 		private void btnWHIdentify_Click(object sender, EventArgs e)
 		{
-			if (!API.conn)
-			{
-				this.txtInfo.Text = this.rm.GetString("g_txt35");
-				return;
-			}
 			int num = -1;
 			string text = Application.StartupPath + "\\Result\\WH_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
 			this.Init();
