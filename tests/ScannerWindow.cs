@@ -17,6 +17,8 @@ namespace Tests
         static readonly string Output = AppDomain.CurrentDomain.BaseDirectory;
         static readonly string Ini = Path.Combine(Output, "ini", "sysSetup.ini");
         public readonly string Scanner = Path.Combine(Path.GetTempPath(), "scanner-" + Guid.NewGuid().ToString("N"));
+        // The form writes its images under Result in the program's folder, which under dotnet test is the test host's.
+        public static readonly string Results = Path.Combine(Application.StartupPath, "Result");
         public frmIDC_V Form;
         readonly Thread ui;
         Exception failure;
@@ -26,6 +28,7 @@ namespace Tests
             Directory.SetCurrentDirectory(Output);
             if (resetSettings) File.Copy(Path.Combine(Output, "shipped", "sysSetup.ini"), Ini, true);
             Directory.CreateDirectory(Scanner);
+            Directory.CreateDirectory(Results);
             foreach (string file in Directory.GetFiles(Path.Combine(Output, "scanner")))
                 File.Copy(file, Path.Combine(Scanner, Path.GetFileName(file)));
             if (!card) File.Delete(Path.Combine(Scanner, "card.txt"));
@@ -135,6 +138,7 @@ namespace Tests
             if (!Form.IsDisposed) Click("btnClose");
             ui.Join(30000);
             Directory.Delete(Scanner, true);
+            Directory.Delete(Results, true);
             Assert.Null(failure);
         }
     }

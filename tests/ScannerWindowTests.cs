@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -142,6 +145,8 @@ namespace Tests
                 AssertCardFields(window);
                 AssertCardImage(window.Picture("picIR"));
                 AssertCardImage(window.Picture("picWH"));
+                Assert.Equal(new[] { "ir_", "ir_h_", "wh_", "wh_h_" }, Directory.GetFiles(ScannerWindow.Results)
+                    .Select(file => Regex.Replace(Path.GetFileName(file), @"\d+\.bmp$", "")).OrderBy(name => name, StringComparer.Ordinal));
                 window.Do(() => window.Find<ComboBox>("cboCardType").SelectedIndex = 0);
                 window.Click("btnGetIDResult");
                 Assert.Equal("IO_GetIDResult failed. Error code: 3", window.Info);

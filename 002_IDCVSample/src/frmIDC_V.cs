@@ -268,8 +268,8 @@ namespace IDC_V_Sample
 				byte[] array2 = new byte[num];
 				byte[] array3 = new byte[num * 3];
 				string arg_3E_0 = DateTime.Now.ToString("hhmmss");
-				string text = Application.StartupPath + "\\Result\\wh_Original" + arg_3E_0 + ".bmp";
-				string text2 = Application.StartupPath + "\\Result\\ir_Original" + arg_3E_0 + ".bmp";
+				string text = Application.StartupPath + "/Result/wh_Original" + arg_3E_0 + ".bmp";
+				string text2 = Application.StartupPath + "/Result/ir_Original" + arg_3E_0 + ".bmp";
 				// array2 (the 8-bit buffer) is saved as the ir_ file at a fixed 1280x1024x8. array
 				// (the 24-bit buffer) goes through IO_ProcessImage, and the result is saved as the
 				// wh_ file.
@@ -432,8 +432,8 @@ namespace IDC_V_Sample
 				int num4 = 0;
 				int num5 = 0;
 				string text = string.Empty;
-				string text2 = Application.StartupPath + "\\Result\\IR_";
-				string text3 = Application.StartupPath + "\\Result\\WH_";
+				string text2 = Application.StartupPath + "/Result/IR_";
+				string text3 = Application.StartupPath + "/Result/WH_";
 				byte[] array = new byte[4096];
 				byte[] array2 = new byte[4096];
 				byte[] array3 = new byte[4096];
@@ -926,10 +926,10 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				string text = Application.StartupPath + "\\Result\\ir_h_";
-				string text2 = Application.StartupPath + "\\Result\\wh_h_";
-				string text3 = Application.StartupPath + "\\Result\\ir_";
-				string text4 = Application.StartupPath + "\\Result\\wh_";
+				string text = Application.StartupPath + "/Result/ir_h_";
+				string text2 = Application.StartupPath + "/Result/wh_h_";
+				string text3 = Application.StartupPath + "/Result/ir_";
+				string text4 = Application.StartupPath + "/Result/wh_";
 				string text5 = DateTime.Now.ToString("ddhhmms");
 				if (this.chkIR.Checked)
 				{
@@ -990,8 +990,8 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				string text = Application.StartupPath + "\\Result\\ir_";
-				string text2 = Application.StartupPath + "\\Result\\wh_";
+				string text = Application.StartupPath + "/Result/ir_";
+				string text2 = Application.StartupPath + "/Result/wh_";
 				string text3 = DateTime.Now.ToString("ddhhmmss");
 				if (this.chkIR.Checked)
 				{
@@ -1031,7 +1031,7 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				string srcImage = Application.StartupPath + "\\Result\\ir_";
+				string srcImage = Application.StartupPath + "/Result/ir_";
 				srcImage = srcImage + DateTime.Now.ToString("ddhhmmss") + ".bmp";
 				API.iRet = API.IO_GetIDImage_File(2, API.iCardType, 100, srcImage);
 				if (API.iRet == 0)
@@ -1072,7 +1072,7 @@ namespace IDC_V_Sample
 				// 3 x 1310720 = 3932160 bytes. The actual width and height come back in num2 and
 				// num3.
 				byte[] array = new byte[num * 3];
-				string text = Application.StartupPath + "\\Result\\ir_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
+				string text = Application.StartupPath + "/Result/ir_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
 				API.iRet = API.IO_GetIDImage_Buff(2, API.iCardType, ref array[0], ref num2, ref num3);
 				if (API.iRet == 0)
 				{
@@ -1177,8 +1177,8 @@ namespace IDC_V_Sample
 					string text5 = DateTime.Now.ToString("ddhhmmss");
 					if (this.chkIR.Checked)
 					{
-						text = Application.StartupPath + "\\Result\\ir_" + text5 + ".bmp";
-						text3 = Application.StartupPath + "\\Result\\ir_h_" + text5 + ".bmp";
+						text = Application.StartupPath + "/Result/ir_" + text5 + ".bmp";
+						text3 = Application.StartupPath + "/Result/ir_h_" + text5 + ".bmp";
 					}
 					else
 					{
@@ -1187,8 +1187,8 @@ namespace IDC_V_Sample
 					}
 					if (this.chkWH.Checked)
 					{
-						text2 = Application.StartupPath + "\\Result\\wh_" + text5 + ".bmp";
-						text4 = Application.StartupPath + "\\Result\\wh_h_" + text5 + ".bmp";
+						text2 = Application.StartupPath + "/Result/wh_" + text5 + ".bmp";
+						text4 = Application.StartupPath + "/Result/wh_h_" + text5 + ".bmp";
 					}
 					else
 					{
@@ -1364,7 +1364,7 @@ namespace IDC_V_Sample
 		private void btnWHIdentify_Click(object sender, EventArgs e)
 		{
 			int num = -1;
-			string text = Application.StartupPath + "\\Result\\WH_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
+			string text = Application.StartupPath + "/Result/WH_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
 			this.Init();
 			// Uses the white-light image (first argument 1) with a WH_ prefix, unlike
 			// btnIdentifyFile, which uses IR.
