@@ -32,9 +32,12 @@ namespace Tests
             Environment.SetEnvironmentVariable("CAMERA_IMAGES", Card + Path.PathSeparator + Head);
             var camera = new CameraHelper();
             Assert.Equal("设备不存在", camera.Start(2, 1).Msg);
-            Assert.Equal(0, camera.Start(1, 1).Code);
-            ScannerWindow.WaitFor(() => camera.GetImage().Result != "");
+            // the hold time of an earlier start does not stop a camera started after it
+            Assert.Equal(0, camera.Start(0, 1).Code);
+            Assert.Equal(0, camera.Start(1, 3).Code);
+            ScannerWindow.WaitFor(() => camera.GetImage().Code == 0);
             var device = (VideoCaptureDevice)typeof(CameraHelper).GetField("_currentVideoDevice", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            System.Threading.Thread.Sleep(1500);
             Assert.True(device.IsRunning);
             ScannerWindow.WaitFor(() => !device.IsRunning);
             // the last frame stays after the stop

@@ -46,6 +46,12 @@ namespace CYNEVIA.DeviceLink.Camera
             lock (locker)
             {
                 ResultData reObj = new ResultData();
+                if (_currentFrame == null)
+                {
+                    reObj.Code = (int)ResultCode.failed;
+                    reObj.Msg = "暂无图像";
+                    return reObj;
+                }
                 reObj.Code = (int)ResultCode.success;
                 reObj.Msg = "ok";
                 // The lock keeps Start and the frame handler from disposing the bitmap while it is
@@ -85,7 +91,8 @@ namespace CYNEVIA.DeviceLink.Camera
              _currentVideoDevice = new VideoCaptureDevice(_cameraList[cameraId].MonikerString);
             _currentVideoDevice.NewFrame += _currentVideoDevice_NewFrame;
             _currentVideoDevice.Start();
-            System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(AutoStop),holdtime);
+            VideoCaptureDevice device = _currentVideoDevice;
+            System.Threading.ThreadPool.QueueUserWorkItem(state => AutoStop(device, holdtime));
             reObj.Code = (int)ResultCode.success;
             reObj.Msg = "开启摄像头成功";
             return reObj;
@@ -99,16 +106,17 @@ namespace CYNEVIA.DeviceLink.Camera
                     _currentFrame.Dispose();
                     _currentFrame = null;
                 }
+                // The event's bitmap is only valid during the handler, so a copy is kept.
+                _currentFrame = (Bitmap)eventArgs.Frame.Clone();
             }
-            // The event's bitmap is only valid during the handler, so a copy is kept.
-            _currentFrame = (Bitmap)eventArgs.Frame.Clone();
         }
-        private void AutoStop(object holdtime)
+        private void AutoStop(VideoCaptureDevice device, int holdtime)
         {
 
-            int wailSecond = (int)holdtime;
+            int wailSecond = holdtime;
             // Zero means the default of 30 seconds; for example, 5 gives five one-second sleeps
-            // and then Stop. A negative value skips the wait.
+            // and then the device this Start opened stops; a camera started later keeps running.
+            // A negative value skips the wait.
             if (wailSecond == 0)
                 wailSecond = 30;
             while (wailSecond > 0)
@@ -116,7 +124,10 @@ namespace CYNEVIA.DeviceLink.Camera
                 wailSecond--; 
                 Thread.Sleep(1000);
             }
-            Stop();
+            if (device.IsRunning)
+            {
+                device.Stop();
+            }
         }
         /// <summary>
         /// Succeeds even when no device exists. The last frame is kept, so GetImage still returns
