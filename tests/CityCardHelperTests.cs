@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using CYNEVIA.DeviceLink.CityCard;
+using CYNEVIA.DeviceLink.Common;
 using Xunit;
 
 namespace Tests
@@ -49,6 +50,10 @@ namespace Tests
             var result = helper.RequestFee(1);
             Assert.Equal(-1, result.Code);
             Assert.Equal("交通卡功能未启用", result.Msg);
+            // the terminal is enabled in the stored settings, and set-up from them puts it to use
+            ConfigurationHelper.SetConfigValue("CityCardEnabled", "1");
+            Assert.Equal(0, helper.InitCityCard(true, "", "", "", 0, 57600).Code);
+            Assert.Equal(0, helper.RequestFee(1).Code);
         }
     }
 }

@@ -89,6 +89,7 @@ namespace CYNEVIA.DeviceLink.CityCard
                 deviceNo = ConfigurationHelper.GetConfigValue("CityCardDeviceNo", "");
                 posSerialPortNo = int.Parse(ConfigurationHelper.GetConfigValue("CityCardPosSerialPortNo", "0"));
                 posBaudRate = int.Parse(ConfigurationHelper.GetConfigValue("CityCardPosBaudRate", "0"));
+                GetCityCardConfig();
             }
             else
             {
@@ -98,8 +99,8 @@ namespace CYNEVIA.DeviceLink.CityCard
                 ConfigurationHelper.SetConfigValue("CityCardDeviceNo", deviceNo);
                 ConfigurationHelper.SetConfigValue("CityCardPosSerialPortNo", posSerialPortNo.ToString());
                 ConfigurationHelper.SetConfigValue("CityCardPosBaudRate", posBaudRate.ToString());
-                // Refreshes the static model so RequestFee uses the values just saved. The load
-                // branch above skips this, so the model keeps whatever it last held.
+                // Refreshes the static model so RequestFee uses the values just saved, as the
+                // load branch above does with the values it read.
                 GetCityCardConfig();
             }
 
@@ -188,8 +189,8 @@ namespace CYNEVIA.DeviceLink.CityCard
                 JTKRecord jtkRecord = data.Record;  
                 string record = JsonConvert.SerializeObject(jtkRecord);
                 LogHelper.Info($"接收：ReCode:{data.ReCode}  Message:{data.Message}\nRecord：{record}\n");
-                m_bolTakeCityCard = true;
                 CityCardNo = jtkRecord.CardFaceNum;
+                m_bolTakeCityCard = true;
             }
             else
             {
