@@ -37,6 +37,19 @@ namespace Tests
         }
     }
 
+    // The server passes over these two, since it can create neither.
+    public abstract class AbstractController : IController
+    {
+    }
+
+    public class HandlerWithoutDefaultConstructor : EchoHandler
+    {
+        public HandlerWithoutDefaultConstructor(int command)
+        {
+            Command = command;
+        }
+    }
+
     public sealed class ServerFixture : IDisposable
     {
         public readonly int Port;
@@ -103,6 +116,10 @@ namespace Tests
             Assert.Equal(new KeyValuePair<HttpStatusCode, string>(HttpStatusCode.OK, "{\"Sum\":5}"), Send("GET", "/Add?a=2&b=3"));
             Assert.Equal("{\"Text\":\"hello Li Lei\"}", Send("GET", "/greet?name=Li%20Lei").Value);
             Assert.Equal(new KeyValuePair<HttpStatusCode, string>(HttpStatusCode.InternalServerError, "broken"), Send("GET", "/Fail"));
+            Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/Missing").Key);
+            // a parameter given twice takes its last value, and one without '=' is empty
+            Assert.Equal("{\"Sum\":7}", Send("GET", "/Add?a=2&b=3&a=4").Value);
+            Assert.Equal("{\"Text\":\"hello \"}", Send("GET", "/greet?name").Value);
         }
 
         [Fact]
@@ -114,6 +131,13 @@ namespace Tests
             var bad = Send("POST", "/", "not json");
             Assert.Equal(HttpStatusCode.InternalServerError, bad.Key);
             Assert.StartsWith("Unexpected character", bad.Value);
+            // header names are not case-sensitive
+            using (var client = new TcpClient("127.0.0.1", fixture.Port))
+            {
+                var request = System.Text.Encoding.ASCII.GetBytes("POST / HTTP/1.0\r\ncontent-length: 40\r\n\r\n{\"Command\":7,\"CommandData\":{\"Name\":\"x\"}}");
+                client.GetStream().Write(request, 0, request.Length);
+                Assert.EndsWith("\"echo x\"}}", new System.IO.StreamReader(client.GetStream()).ReadToEnd().Trim());
+            }
         }
 
         [Fact]
@@ -127,6 +151,11 @@ namespace Tests
         {
             fixture.Server.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", fixture.Port));
+            // a new server in the same process takes the handlers up again
+            var second = new GeneralHttpServer(fixture.Port);
+            second.ListenAsync();
+            Assert.Equal("{\"Sum\":2}", Send("GET", "/Add?a=1&b=1").Value);
+            second.Stop();
             fixture.Server.ListenAsync();
             Assert.Equal("{\"Sum\":1}", Send("GET", "/Add?a=1&b=0").Value);
         }

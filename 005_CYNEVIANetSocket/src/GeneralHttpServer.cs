@@ -30,9 +30,9 @@ namespace CYNEVIA.Net.Socket
             // 获取请求参数
             for (int i = 1; i < qsa.Length; i++)
             {
-                string part = qsa[i];
+                string part = qsa[i].Contains("=") ? qsa[i] : qsa[i] + "=";
                 int idx = part.IndexOf('=');
-                parameters.Add(Uri.UnescapeDataString(part.Substring(0, idx)), Uri.UnescapeDataString(part.Substring(idx + 1)));
+                parameters[Uri.UnescapeDataString(part.Substring(0, idx))] = Uri.UnescapeDataString(part.Substring(idx + 1));
             }
 
             foreach (var controller in HttpHandlerMapping.ControllerMappings)
@@ -87,6 +87,7 @@ namespace CYNEVIA.Net.Socket
                             {
                                 p.WriteFailure(HttpStatusCode.InternalServerError);
                                 p.outputStream.WriteLine(e.InnerException.Message);
+                                return;
                             }
                             else
                             {
@@ -96,6 +97,7 @@ namespace CYNEVIA.Net.Socket
                     }
                 }
             }
+            p.WriteFailure(HttpStatusCode.NotFound);
         }
 
         // 处理调用base.DoPost方法的情况

@@ -13,7 +13,10 @@ namespace CYNEVIA.Net.Socket
 
         public static void AddHandler(IHttpHandler handler)
         {
-            handlerMapping.Add(handler.Command, handler);
+            if (!handlerMapping.ContainsKey(handler.Command))
+            {
+                handlerMapping.Add(handler.Command, handler);
+            }
         }
 
 

@@ -19,7 +19,7 @@ namespace CYNEVIA.Net.Socket
         public String http_method;
         public String http_url;
         public String http_protocol_versionstring;
-        public Hashtable httpHeaders = new Hashtable();
+        public Hashtable httpHeaders = new Hashtable(StringComparer.OrdinalIgnoreCase);
 
         private const int BUF_SIZE = 4 * 1024;
 

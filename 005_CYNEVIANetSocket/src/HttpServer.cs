@@ -28,6 +28,10 @@ namespace CYNEVIA.Net.Socket
             {
                 foreach (Type item in assemblys[i].GetTypes())
                 {
+                    if (item.IsAbstract || item.GetConstructor(Type.EmptyTypes) == null)
+                    {
+                        continue;
+                    }
                     if (item.GetInterfaces().Contains(typeof(IHttpHandler)))
                     {
                         HttpHandlerMapping.AddHandler((IHttpHandler)Activator.CreateInstance(item));
