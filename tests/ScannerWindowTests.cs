@@ -274,7 +274,7 @@ namespace Tests
             using (var window = new ScannerWindow(card: false))
             {
                 window.SetChecked("chkAutoScan", true);
-                Assert.False(window.Get(() => window.Find<Button>("btnGetIDResult").Enabled));
+                Assert.False(window.Get(() => window.Find<Button>("btnGetIDResult").Enabled || window.Find<Button>("btnWHIdentify").Enabled));
                 for (int card = 0; card < 2; card++)
                 {
                     window.PlaceCard(true);
@@ -307,15 +307,18 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void CloseStopsAutoModesAndClosesTheWindow()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CloseStopsAutoModesAndClosesTheWindow(bool closeButton)
         {
             using (var window = new ScannerWindow())
             {
                 window.SetChecked("chkAutoScan", true);
                 var worker = (System.Threading.Thread)typeof(IDC_V_Sample.frmIDC_V).GetField("AutoScanOCR",
                     System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window.Form);
-                window.Click("btnClose");
+                if (closeButton) window.Click("btnClose");
+                else window.Do(() => window.Form.Close()); // the title bar's close
                 Assert.True(worker.Join(5000));
                 ScannerWindow.WaitFor(() => window.Form.IsDisposed);
             }

@@ -348,6 +348,14 @@ namespace IDC_V_Sample
 			Thread.Sleep(20);
 			this.Close();
 		}
+
+		private void frmIDC_V_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			// The title bar's close stops the worker threads too; they would keep the process
+			// running after the window is gone.
+			this.chkAutoID2.Checked = false;
+			this.chkAutoScan.Checked = false;
+		}
 		//校准
 		private void btnCalibrate_Click(object sender, EventArgs e)
 		{
@@ -653,8 +661,11 @@ namespace IDC_V_Sample
 		private void Init()
 		{
 			this.txtInfo.Text = string.Empty;
+			this.picHead.Image?.Dispose();
 			this.picHead.Image = null;
+			this.picWH.Image?.Dispose();
 			this.picWH.Image = null;
+			this.picIR.Image?.Dispose();
 			this.picIR.Image = null;
 		}
 		//读取RF卡
@@ -1109,7 +1120,11 @@ namespace IDC_V_Sample
 		private Image GetFile(string path)
 		{
 			FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read);
-			Image result = Image.FromStream(stream);
+			// The image read from the stream needs the stream for its whole life; the copy does
+			// not, so the stream can be closed.
+			Image image = Image.FromStream(stream);
+			Image result = new Bitmap(image);
+			image.Dispose();
 			stream.Close();
 			return result;
 		}
@@ -1132,6 +1147,7 @@ namespace IDC_V_Sample
 			this.btnReadVIDPID.Enabled = state;
 			this.btnDecodeBarcode.Enabled = state;
 			this.btnVersion.Enabled = state;
+			this.btnWHIdentify.Enabled = state;
 		}
 		//自动获取结果标志
 		private void chkAutoScan_CheckedChanged(object sender, EventArgs e)
@@ -1680,6 +1696,7 @@ namespace IDC_V_Sample
 			base.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "IDC_V";
 			base.Load += new EventHandler(this.frmIDC_V_Load);
+			base.FormClosing += new FormClosingEventHandler(this.frmIDC_V_FormClosing);
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			((ISupportInitialize)this.picHead).EndInit();
