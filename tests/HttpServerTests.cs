@@ -151,7 +151,7 @@ namespace Tests
         {
             fixture.Server.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", fixture.Port));
-            // a new server in the same process takes the handlers up again
+            // a second server in the same process can be built and serves the same actions
             var second = new GeneralHttpServer(fixture.Port);
             second.ListenAsync();
             Assert.Equal("{\"Sum\":2}", Send("GET", "/Add?a=1&b=1").Value);
