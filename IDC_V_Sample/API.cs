@@ -255,7 +255,7 @@ namespace IDC_V_Sample
 
         [DllImport(@"Lib\ScanDll.dll")]
         public static extern int IO_DecodeBarcode2(int lBType, int lPaperType, 
-            String pIRImgFile, String pWHImgFile,  int lJpgQutlity, 
+            String pIRImgFile, String pWHImgFile,  int lJpgQuality, 
             ref Byte pBuf1D, ref int pBuf1dLen, ref Byte pBufGM, ref int pbufGMLen,
             ref Byte pBufQR, ref int pBufQRlen, ref Byte pBufPDF417, ref int pBufPDF417Len,
             ref Byte pBufDM, ref int pBufDMLen);//条码图片文件解码得到条码数据
@@ -307,7 +307,7 @@ namespace IDC_V_Sample
 
         //API存储函数
         [DllImport("kernel32")]
-        public static extern int GetPrivateProfileString(string lpappllicationname, string lpkeyname,
+        public static extern int GetPrivateProfileString(string lpapplicationname, string lpkeyname,
            string lpdefault, StringBuilder lpreturnedstring, int nsize, string lpfilename);
         /// <summary>
         /// Passing null for lpstring deletes the key, and passing null for lpkeyname deletes the
@@ -320,7 +320,7 @@ namespace IDC_V_Sample
         /// Blocks the calling thread. On the UI thread it freezes the form for the whole wait.
         /// </summary>
         [DllImport("kernel32")]
-        public static extern void Sleep(int dllisecwMionds);//单位毫秒
+        public static extern void Sleep(int dwMilliseconds);//单位毫秒
 
 
     }

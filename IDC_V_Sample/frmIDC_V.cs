@@ -91,7 +91,7 @@ namespace IDC_V_Sample
 		
 
         /// <summary>
-        /// Reused by every INI read (SetradioButton, SetCheckBox). SetradioButton is also called
+        /// Reused by every INI read (SetCardType, SetCheckBox). SetCardType is also called
         /// from threadAutoRFID, so this buffer is touched from that thread too.
         /// </summary>
         private StringBuilder tmpstring = new StringBuilder(16);
@@ -105,11 +105,11 @@ namespace IDC_V_Sample
 
 		private void frmIDC_V_Load(object sender, EventArgs e)
 		{
-			// The order matters. ChangeLangeuage fills cboCardType's items, and SetradioButton can
+			// The order matters. ChangeLanguage fills cboCardType's items, and SetCardType can
 			// only set SelectedIndex once those items exist. SetCheckBox follows, and each Checked
 			// change it makes fires a handler that writes the same value back to the INI file.
-			this.ChangeLangeuage();
-			this.SetradioButton();
+			this.ChangeLanguage();
+			this.SetCardType();
 			this.SetCheckBox();
 			this.CheckFolder();
 			// The auto-mode checkboxes stay disabled until btnConnect succeeds.
@@ -133,7 +133,7 @@ namespace IDC_V_Sample
 			}
 		}
         //更改界面语言，zh中文 en英文
-		private void ChangeLangeuage()
+		private void ChangeLanguage()
 		{
 			this.rm = new ResourceManager(typeof(frmIDC_V));
 			if (CultureInfo.InstalledUICulture.Name.Substring(0, 2) == "zh")
@@ -181,10 +181,10 @@ namespace IDC_V_Sample
 			this.btnClose.Text = this.rm.GetString("btnClose");
             this.btnWHIdentify.Text = this.rm.GetString("btnWHIdentify");
 			// Clearing the items resets SelectedIndex to -1 and loses the current selection. That
-			// is why btnVersion_Click calls SetradioButton after UpdateUI.
+			// is why btnVersion_Click calls SetCardType after UpdateUI.
 			this.cboCardType.Items.Clear();
 			// Each item is prefixed with its card-type code. Indices 0-7 carry codes 0-7 and
-			// indices 8-14 carry codes 12-18, so index 8 is "12". SetradioButton and
+			// indices 8-14 carry codes 12-18, so index 8 is "12". SetCardType and
 			// cboCardType_SelectedIndexChanged must keep the same mapping.
 			this.cboCardType.Items.Add("0：" + this.rm.GetString("radioButton0"));
 			this.cboCardType.Items.Add("1：" + this.rm.GetString("radioButton1"));
@@ -214,7 +214,7 @@ namespace IDC_V_Sample
 			{
 				// A return of 0 means success. Any other value is shown to the user as the error
 				// code.
-				API.iRet = API.IO_HasScanner("IDC_V", this.Handle);
+				API.iRet = API.IO_HasScanner(API.DeviceName, this.Handle);
 				if (API.iRet == 0)
 				{
 					API.conn = true;
@@ -258,54 +258,55 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				// 1280 x 1024 = 1310720 bytes holds one 8-bit frame. num2 = 3 x 1310720 = 3932160
-				// bytes holds a 24-bit frame of the same size.
-				int num = 1310720;
-				int num2 = 3932160;
-				int num3 = 0;
-				int num4 = 0;
-				byte[] array = new byte[num2];
-				byte[] array2 = new byte[num];
-				byte[] array3 = new byte[num * 3];
-				string arg_3E_0 = DateTime.Now.ToString("hhmmss");
-				string text = Application.StartupPath + "/Result/wh_Original" + arg_3E_0 + ".bmp";
-				string text2 = Application.StartupPath + "/Result/ir_Original" + arg_3E_0 + ".bmp";
-				// array2 (the 8-bit buffer) is saved as the ir_ file at a fixed 1280x1024x8. array
-				// (the 24-bit buffer) goes through IO_ProcessImage, and the result is saved as the
-				// wh_ file.
-				API.iRet = API.IO_CaptureImage(ref array2[0], num, ref array[0], num2);
+				// IMAGEWIDTH x IMAGEHEIGHT bytes hold one 8-bit frame, and three times that holds
+				// a 24-bit frame of the same size.
+				int irSize = API.IMAGEWIDTH * API.IMAGEHEIGHT;
+				int whSize = API.IMAGEWIDTH * API.IMAGEHEIGHT * 3;
+				int width = 0;
+				int height = 0;
+				byte[] whImage = new byte[whSize];
+				byte[] irImage = new byte[irSize];
+				byte[] processedImage = new byte[irSize * 3];
+				string timeStamp = DateTime.Now.ToString("hhmmss");
+				string whFile = Application.StartupPath + "/Result/wh_Original" + timeStamp + ".bmp";
+				string irFile = Application.StartupPath + "/Result/ir_Original" + timeStamp + ".bmp";
+				// irImage (the 8-bit buffer) is saved as the ir_ file at a fixed
+				// IMAGEWIDTH x IMAGEHEIGHT x 8. whImage (the 24-bit buffer) goes through
+				// IO_ProcessImage, and the result is saved as the wh_ file.
+				API.iRet = API.IO_CaptureImage(ref irImage[0], irSize, ref whImage[0], whSize);
 				if (API.iRet == 0)
 				{
-					API.IO_SaveImgFile(text2, ref array2[0], 1280, 1024, 8, 100);
+					API.IO_SaveImgFile(irFile, ref irImage[0], API.IMAGEWIDTH, API.IMAGEHEIGHT, 8, 100);
 					// Short pause after each save, before the file is read back with
 					// Image.FromFile.
 					Thread.Sleep(30);
-					// The processed image lands in array3, and its width and height come back in
-					// num3 and num4. Those values, not 1280x1024, are used to save it.
-					API.iRet = API.IO_ProcessImage(ref array[0], 1, API.iCardType, ref array3[0], ref num3, ref num4);
+					// The processed image lands in processedImage, and its width and height come
+					// back in width and height. Those values, not IMAGEWIDTH x IMAGEHEIGHT, are
+					// used to save it.
+					API.iRet = API.IO_ProcessImage(ref whImage[0], API.SCAN_COLOR_MODE, API.iCardType, ref processedImage[0], ref width, ref height);
 					if (API.iRet == 0)
 					{
-						API.IO_SaveImgFile(text, ref array3[0], num3, num4, 24, 100);
+						API.IO_SaveImgFile(whFile, ref processedImage[0], width, height, 24, 100);
 						Thread.Sleep(30);
-						this.picIR.Image = Image.FromFile(text2);
-						this.picWH.Image = Image.FromFile(text);
-						array = null;
-						array2 = null;
-						array3 = null;
+						this.picIR.Image = Image.FromFile(irFile);
+						this.picWH.Image = Image.FromFile(whFile);
+						whImage = null;
+						irImage = null;
+						processedImage = null;
 					}
 					else
                     {
-						array = null;
-						array2 = null;
-						array3 = null;
+						whImage = null;
+						irImage = null;
+						processedImage = null;
 						this.txtInfo.Text = "IO_ProcessImage " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 					}
 				}
 				else
 				{
-					array = null;
-					array2 = null;
-					array3 = null;
+					whImage = null;
+					irImage = null;
+					processedImage = null;
 					this.txtInfo.Text = "IO_CaptureImage " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 				}
 			}
@@ -329,7 +330,7 @@ namespace IDC_V_Sample
 			}
 			this.UpdateUI();
 			// Restores the combo selection that UpdateUI cleared.
-			this.SetradioButton();
+			this.SetCardType();
 		}
 		//关闭程序
 		private void btnClose_Click(object sender, EventArgs e)
@@ -434,42 +435,42 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				int num = 0;
-				int num2 = 0;
-				int num3 = 0;
-				int num4 = 0;
-				int num5 = 0;
-				string text = string.Empty;
-				string text2 = Application.StartupPath + "/Result/IR_";
-				string text3 = Application.StartupPath + "/Result/WH_";
-				byte[] array = new byte[4096];
-				byte[] array2 = new byte[4096];
-				byte[] array3 = new byte[4096];
-				byte[] array4 = new byte[4096];
-				byte[] array5 = new byte[4096];
+				int len1D = 0;
+				int lenGM = 0;
+				int lenQR = 0;
+				int lenPDF417 = 0;
+				int lenDM = 0;
+				string result = string.Empty;
+				string irFile = Application.StartupPath + "/Result/IR_";
+				string whFile = Application.StartupPath + "/Result/WH_";
+				byte[] buf1D = new byte[4096];
+				byte[] bufGM = new byte[4096];
+				byte[] bufQR = new byte[4096];
+				byte[] bufPDF417 = new byte[4096];
+				byte[] bufDM = new byte[4096];
 				// An empty path is passed for an unchecked light. The images are loaded back only
 				// for the checked ones.
 				if (this.chkIR.Checked)
 				{
-					text2 = text2 + DateTime.Now.ToString("ddhhmmss") + "bc.bmp";
+					irFile = irFile + DateTime.Now.ToString("ddhhmmss") + "bc.bmp";
 				}
 				else
 				{
-					text2 = string.Empty;
+					irFile = string.Empty;
 				}
 				if (this.chkWH.Checked)
 				{
-					text3 = text3 + DateTime.Now.ToString("ddhhmmss") + "bc.bmp";
+					whFile = whFile + DateTime.Now.ToString("ddhhmmss") + "bc.bmp";
 				}
 				else
 				{
-					text3 = string.Empty;
+					whFile = string.Empty;
 				}
 				try
 				{
 					// Each of the five buffer/length pairs receives one barcode kind. The lengths
 					// start at 0, and a length above 0 marks a decoded result.
-					API.iRet = API.IO_DecodeBarcode2(31, 14, text2, text3, 100, ref array[0], ref num, ref array2[0], ref num2, ref array3[0], ref num3, ref array4[0], ref num4, ref array5[0], ref num5);
+					API.iRet = API.IO_DecodeBarcode2(31, 14, irFile, whFile, 100, ref buf1D[0], ref len1D, ref bufGM[0], ref lenGM, ref bufQR[0], ref lenQR, ref bufPDF417[0], ref lenPDF417, ref bufDM[0], ref lenDM);
 					if (API.iRet == 0)
 					{
 						API.IO_Notify(100);
@@ -477,88 +478,83 @@ namespace IDC_V_Sample
 						// QR, PDF417, DM. Each result is printed twice: once with every byte cast
 						// to a char, then as hex. For example, bytes 0x41 0x42 print "AB" and then
 						// "41 42 ".
-						if (num > 0)
+						if (len1D > 0)
 						{
-							for (int i = 0; i < num; i++)
+							for (int i = 0; i < len1D; i++)
 							{
-								text += ((char)array[i]).ToString();
+								result += ((char)buf1D[i]).ToString();
 							}
-							this.txtInfo.Text = "-------------- Start Barcode 1D -------------\r\n\r\n" + text;
-							text = string.Empty;
-							for (int i = 0; i < num; i++)
+							this.txtInfo.Text = "-------------- Start Barcode 1D -------------\r\n\r\n" + result;
+							result = string.Empty;
+							for (int i = 0; i < len1D; i++)
 							{
-								text = text + array[i].ToString("X2") + " ";
+								result = result + buf1D[i].ToString("X2") + " ";
 							}
-							TextBox expr_287 = this.txtInfo;
-							expr_287.Text = expr_287.Text + "\r\n\r\n" + text + "\r\n\r\n------------------------ End Barcode 1D -----------------";
+							this.txtInfo.Text += "\r\n\r\n" + result + "\r\n\r\n------------------------ End Barcode 1D -----------------";
 						}
 						else
 						{
-							if (num2 > 0)
+							if (lenGM > 0)
 							{
-								for (int i = 0; i < num2; i++)
+								for (int i = 0; i < lenGM; i++)
 								{
-									text += ((char)array2[i]).ToString();
+									result += ((char)bufGM[i]).ToString();
 								}
-								this.txtInfo.Text = "-------------- Start Barcode lBufLenGM -------------\r\n\r\n" + text;
-								text = string.Empty;
-								for (int i = 0; i < num2; i++)
+								this.txtInfo.Text = "-------------- Start Barcode lBufLenGM -------------\r\n\r\n" + result;
+								result = string.Empty;
+								for (int i = 0; i < lenGM; i++)
 								{
-									text = text + array2[i].ToString("X2") + " ";
+									result = result + bufGM[i].ToString("X2") + " ";
 								}
-								TextBox expr_368 = this.txtInfo;
-								expr_368.Text = expr_368.Text + "\r\n\r\n" + text + "\r\n\r\n------------------------ End Barcode GM -----------------";
+								this.txtInfo.Text += "\r\n\r\n" + result + "\r\n\r\n------------------------ End Barcode GM -----------------";
 							}
 							else
 							{
-								if (num3 > 0)
+								if (lenQR > 0)
 								{
-									for (int i = 0; i < num3; i++)
+									for (int i = 0; i < lenQR; i++)
 									{
-										text += ((char)array3[i]).ToString();
+										result += ((char)bufQR[i]).ToString();
 									}
-									this.txtInfo.Text = "-------------- Start Barcode QR -------------\r\n\r\n" + text;
-									text = string.Empty;
-									for (int i = 0; i < num3; i++)
+									this.txtInfo.Text = "-------------- Start Barcode QR -------------\r\n\r\n" + result;
+									result = string.Empty;
+									for (int i = 0; i < lenQR; i++)
 									{
-										text = text + array3[i].ToString("X2") + " ";
+										result = result + bufQR[i].ToString("X2") + " ";
 									}
-									TextBox expr_447 = this.txtInfo;
-									expr_447.Text = expr_447.Text + "\r\n\r\n" + text + "\r\n\r\n------------------------ End Barcode QR -----------------";
+									this.txtInfo.Text += "\r\n\r\n" + result + "\r\n\r\n------------------------ End Barcode QR -----------------";
 								}
 								else
 								{
-									if (num4 > 0)
+									if (lenPDF417 > 0)
 									{
-										for (int i = 0; i < num4; i++)
+										for (int i = 0; i < lenPDF417; i++)
 										{
-											text += ((char)array4[i]).ToString();
+											result += ((char)bufPDF417[i]).ToString();
 										}
-										this.txtInfo.Text = "-------------- Start Barcode PDF417 -------------\r\n\r\n" + text;
-										text = string.Empty;
-										for (int i = 0; i < num4; i++)
+										this.txtInfo.Text = "-------------- Start Barcode PDF417 -------------\r\n\r\n" + result;
+										result = string.Empty;
+										for (int i = 0; i < lenPDF417; i++)
 										{
-											text = text + array4[i].ToString("X2") + " ";
+											result = result + bufPDF417[i].ToString("X2") + " ";
 										}
-										TextBox expr_520 = this.txtInfo;
-										expr_520.Text = expr_520.Text + "\r\n\r\n" + text + "\r\n\r\n------------------------ End Barcode PDF417 -----------------";
+										this.txtInfo.Text += "\r\n\r\n" + result + "\r\n\r\n------------------------ End Barcode PDF417 -----------------";
 									}
 									else
 									{
-										if (num5 > 0)
+										if (lenDM > 0)
 										{
-											for (int i = 0; i < num5; i++)
+											for (int i = 0; i < lenDM; i++)
 											{
-												text += ((char)array5[i]).ToString();
+												result += ((char)bufDM[i]).ToString();
 											}
-											this.txtInfo.Text = "-------------- Start Barcode DM -------------\r\n\r\n" + text;
-											text = string.Empty;
-											for (int i = 0; i < num5; i++)
+											this.txtInfo.Text = "-------------- Start Barcode DM -------------\r\n\r\n" + result;
+											result = string.Empty;
+											for (int i = 0; i < lenDM; i++)
 											{
-												text = text + array5[i].ToString("X2") + " ";
+												result = result + bufDM[i].ToString("X2") + " ";
 											}
-											TextBox expr_5F9 = this.txtInfo;
-											expr_5F9.Text = expr_5F9.Text + "\r\n\r\n" + text + "\r\n\r\n------------------------ End Barcode DM -----------------";
+											this.txtInfo.Text += "\r\n\r\n" + result + "\r\n\r\n------------------------ End Barcode DM -----------------";
 										}
 									}
 								}
@@ -568,17 +564,17 @@ namespace IDC_V_Sample
 						// path was built above.
 						if (this.chkIR.Checked)
 						{
-							this.picIR.Image = Image.FromFile(text2);
+							this.picIR.Image = Image.FromFile(irFile);
 						}
 						if (this.chkWH.Checked)
 						{
-							this.picWH.Image = Image.FromFile(text3);
+							this.picWH.Image = Image.FromFile(whFile);
 						}
-						array = null;
-						array2 = null;
-						array3 = null;
-						array4 = null;
-						array5 = null;
+						buf1D = null;
+						bufGM = null;
+						bufQR = null;
+						bufPDF417 = null;
+						bufDM = null;
 						// All five buffers are dropped and a collection is forced before
 						// returning.
 						GC.Collect();
@@ -600,11 +596,11 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				int num = 0;
-				int num2 = 0;
+				int vid = 0;
+				int pid = 0;
 				// The return value is not checked. vid and pid are printed in decimal.
-				API.IO_GetVidPid(ref num, ref num2);
-				this.txtInfo.Text = "Success.\r\n\r\nvid = " + num.ToString() + "\r\npid = " + num2.ToString();
+				API.IO_GetVidPid(ref vid, ref pid);
+				this.txtInfo.Text = "Success.\r\n\r\nvid = " + vid.ToString() + "\r\npid = " + pid.ToString();
 			}
 			else
 			{
@@ -617,16 +613,16 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				int num = 0;
-				// All 48 bytes are printed as characters, whatever length comes back in num.
-				byte[] array = new byte[48];
-				API.iRet = API.IO_ReadSAMID(ref array[0], ref num);
+				int len = 0;
+				// All 48 bytes are printed as characters, whatever length comes back in len.
+				byte[] samId = new byte[48];
+				API.iRet = API.IO_ReadSAMID(ref samId[0], ref len);
 				if (API.iRet == 0)
 				{
 					this.txtInfo.Text = "Success.\r\n\r\n";
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < samId.Length; i++)
 					{
-                        this.txtInfo.Text += ((char)array[i]).ToString();
+                        this.txtInfo.Text += ((char)samId[i]).ToString();
 					}
 				}
 				else
@@ -676,12 +672,12 @@ namespace IDC_V_Sample
 				this.Init();
 				// The chip's head image is written to picture.bmp in the working directory and
 				// read back through GetFile.
-				API.iRet = API.IO_SSReadCard2(ref API.Rst, "picture.bmp");
+				API.iRet = API.IO_SSReadCard2(ref API.Rst, API.HeadPath);
 				if (API.iRet == 0)
 				{
 					API.IO_Notify(100);
 					this.ShowContent();
-					this.picHead.Image = this.GetFile("picture.bmp");
+					this.picHead.Image = this.GetFile(API.HeadPath);
 				}
 			}
 			else
@@ -745,11 +741,11 @@ namespace IDC_V_Sample
 				            + "\r\n\r\n" + this.rm.GetString("g_txt32") + Encoding.Default.GetString(API.Rst.Other);
 		}
 		//根据配置设置证件类型
-		private void SetradioButton()
+		private void SetCardType()
 		{
 			// With a buffer size of 6, at most 5 characters are read. A missing or unknown value
 			// matches no case and leaves the current selection untouched.
-			API.GetPrivateProfileString("Setup", "CardType", "", this.tmpstring, 6, "ini\\sysSetup.ini");
+			API.GetPrivateProfileString("Setup", "CardType", "", this.tmpstring, 6, API.FilePath);
 			switch (this.tmpstring.ToString())
 			{
 			case "0":
@@ -812,7 +808,7 @@ namespace IDC_V_Sample
 				value = "0";
 			}
 			// Written on every change, including the one SetCheckBox makes at load.
-			API.WritePrivateProfileString("Setup", "LIGHT_IR", value, "ini\\sysSetup.ini");
+			API.WritePrivateProfileString("Setup", "LIGHT_IR", value, API.FilePath);
 		}
 
 		private void chkWH_CheckedChanged(object sender, EventArgs e)
@@ -826,18 +822,18 @@ namespace IDC_V_Sample
 			{
 				value = "0";
 			}
-			API.WritePrivateProfileString("Setup", "LIGHT_WH", value, "ini\\sysSetup.ini");
+			API.WritePrivateProfileString("Setup", "LIGHT_WH", value, API.FilePath);
 		}
 
 		private void SetCheckBox()
 		{
-			API.GetPrivateProfileString("Setup", "LIGHT_IR", "", this.tmpstring, 6, "ini\\sysSetup.ini");
+			API.GetPrivateProfileString("Setup", "LIGHT_IR", "", this.tmpstring, 6, API.FilePath);
 			// Only "1" checks the box. Any other value, or a missing key, leaves it unchecked.
 			if (this.tmpstring.ToString() == "1")
 			{
 				this.chkIR.Checked = true;
 			}
-			API.GetPrivateProfileString("Setup", "LIGHT_WH", "", this.tmpstring, 6, "ini\\sysSetup.ini");
+			API.GetPrivateProfileString("Setup", "LIGHT_WH", "", this.tmpstring, 6, API.FilePath);
 			if (this.tmpstring.ToString() == "1")
 			{
 				this.chkWH.Checked = true;
@@ -848,9 +844,9 @@ namespace IDC_V_Sample
 		{
 			if (API.conn)
 			{
-				int num = 0;
-                string text = string.Empty;
-                byte[] array = new byte[1024];
+				int fpFlag = 0;
+                string hex = string.Empty;
+                byte[] fpData = new byte[1024];
 				this.Init();
 				// The chip read runs as start, search, select, read, with 20 ms between steps.
 				// Each step must succeed before the next runs. IO_StartRFID returns bool, whereas
@@ -864,38 +860,36 @@ namespace IDC_V_Sample
 						if (API.IO_SelectCard() == 0)
 						{
 							Thread.Sleep(20);
-							// When num comes back as 1, the 1024-byte array holds extra data. It
+							// When fpFlag comes back as 1, the 1024-byte fpData holds extra data. It
 							// is printed as two hex blocks of 512 bytes each, the first under the
 							// g_info1 label.
-							API.iRet = API.IO_ReadCard2(ref API.Rst, ref num, ref array[0]);
+							API.iRet = API.IO_ReadCard2(ref API.Rst, ref fpFlag, ref fpData[0]);
 							if (API.iRet == 0)
 							{
 								API.IO_Notify(100);
 								this.ShowContent();
 								// The head image is read from picture.bmp in the working
 								// directory.
-								this.picHead.Image = this.GetFile("picture.bmp");
-								if (num == 1)
+								this.picHead.Image = this.GetFile(API.HeadPath);
+								if (fpFlag == 1)
 								{
 									for (int i = 0; i < 512; i++)
 									{
-										text = text + array[i].ToString("X2") + " ";
+										hex = hex + fpData[i].ToString("X2") + " ";
 									}
-									TextBox expr_163 = this.txtInfo;
-									expr_163.Text = string.Concat(new string[]
+									this.txtInfo.Text = string.Concat(new string[]
 									{
-                                        expr_163.Text, "\r\n\r\n", this.rm.GetString("g_info1"), "\r\n\r\n", text
+                                        this.txtInfo.Text, "\r\n\r\n", this.rm.GetString("g_info1"), "\r\n\r\n", hex
 									});
-									text = string.Empty;
-									for (int i = 512; i < array.Length; i++)
+									hex = string.Empty;
+									for (int i = 512; i < fpData.Length; i++)
 									{
-										text = text + array[i].ToString("X2") + " ";
+										hex = hex + fpData[i].ToString("X2") + " ";
 									}
-									TextBox expr_1E3 = this.txtInfo;
-									expr_1E3.Text = expr_1E3.Text + "\r\n\r\n" + text;
+									this.txtInfo.Text += "\r\n\r\n" + hex;
 								}
 							}
-							array = null;
+							fpData = null;
 						}
 						else
 						{
@@ -937,47 +931,47 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				string text = Application.StartupPath + "/Result/ir_h_";
-				string text2 = Application.StartupPath + "/Result/wh_h_";
-				string text3 = Application.StartupPath + "/Result/ir_";
-				string text4 = Application.StartupPath + "/Result/wh_";
-				string text5 = DateTime.Now.ToString("ddhhmms");
+				string irHeadFile = Application.StartupPath + "/Result/ir_h_";
+				string whHeadFile = Application.StartupPath + "/Result/wh_h_";
+				string irFile = Application.StartupPath + "/Result/ir_";
+				string whFile = Application.StartupPath + "/Result/wh_";
+				string timeStamp = DateTime.Now.ToString("ddhhmms");
 				if (this.chkIR.Checked)
 				{
-					text3 = text3 + text5 + ".bmp";
-					text = text + text5 + ".bmp";
+					irFile = irFile + timeStamp + ".bmp";
+					irHeadFile = irHeadFile + timeStamp + ".bmp";
 				}
 				else
 				{
-					text3 = string.Empty;
-					text = string.Empty;
+					irFile = string.Empty;
+					irHeadFile = string.Empty;
 				}
 				if (this.chkWH.Checked)
 				{
-					text4 = text4 + text5 + ".bmp";
-					text2 = text2 + text5 + ".bmp";
+					whFile = whFile + timeStamp + ".bmp";
+					whHeadFile = whHeadFile + timeStamp + ".bmp";
 				}
 				else
 				{
-					text4 = string.Empty;
-					text2 = string.Empty;
+					whFile = string.Empty;
+					whHeadFile = string.Empty;
 				}
 				try
 				{
 					// The paths are the IR and WH full images, then the ir_h_ and wh_h_ files.
 					// Each is empty when its light is unchecked.
-					API.iRet = API.IO_GetIDResult(API.iCardType, text3, text4, text, text2, 100, ref API.Rst);
+					API.iRet = API.IO_GetIDResult(API.iCardType, irFile, whFile, irHeadFile, whHeadFile, 100, ref API.Rst);
 					if (API.iRet == 0)
 					{
 						API.IO_Notify(100);
 						this.ShowContent();
 						if (this.chkIR.Checked)
 						{
-							this.picIR.Image = Image.FromFile(text3);
+							this.picIR.Image = Image.FromFile(irFile);
 						}
 						if (this.chkWH.Checked)
 						{
-							this.picWH.Image = Image.FromFile(text4);
+							this.picWH.Image = Image.FromFile(whFile);
 						}
 					}
 					else
@@ -1001,29 +995,29 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				string text = Application.StartupPath + "/Result/ir_";
-				string text2 = Application.StartupPath + "/Result/wh_";
-				string text3 = DateTime.Now.ToString("ddhhmmss");
+				string irFile = Application.StartupPath + "/Result/ir_";
+				string whFile = Application.StartupPath + "/Result/wh_";
+				string timeStamp = DateTime.Now.ToString("ddhhmmss");
 				if (this.chkIR.Checked)
 				{
-					text = text + text3 + ".bmp";
-					// The first argument is 2 wherever an ir_ file is requested and 1 for wh_
-					// files.
-					API.iRet = API.IO_GetIDImage_File(2, API.iCardType, 100, text);
+					irFile = irFile + timeStamp + ".bmp";
+					// The first argument is SCAN_GRAY_MODE wherever an ir_ file is requested and
+					// SCAN_COLOR_MODE for wh_ files.
+					API.iRet = API.IO_GetIDImage_File(API.SCAN_GRAY_MODE, API.iCardType, 100, irFile);
 					if (API.iRet == 0)
 					{
-						this.picIR.Image = Image.FromFile(text);
+						this.picIR.Image = Image.FromFile(irFile);
 					}
 				}
 				// Only a white-light failure writes an error code. An IR failure just leaves picIR
 				// empty.
 				if (this.chkWH.Checked)
 				{
-					text2 = text2 + text3 + ".bmp";
-					API.iRet = API.IO_GetIDImage_File(1, API.iCardType, 100, text2);
+					whFile = whFile + timeStamp + ".bmp";
+					API.iRet = API.IO_GetIDImage_File(API.SCAN_COLOR_MODE, API.iCardType, 100, whFile);
 					if (API.iRet == 0)
 					{
-						this.picWH.Image = Image.FromFile(text2);
+						this.picWH.Image = Image.FromFile(whFile);
 					}
 					else
 					{
@@ -1044,7 +1038,7 @@ namespace IDC_V_Sample
 				this.Init();
 				string srcImage = Application.StartupPath + "/Result/ir_";
 				srcImage = srcImage + DateTime.Now.ToString("ddhhmmss") + ".bmp";
-				API.iRet = API.IO_GetIDImage_File(2, API.iCardType, 100, srcImage);
+				API.iRet = API.IO_GetIDImage_File(API.SCAN_GRAY_MODE, API.iCardType, 100, srcImage);
 				if (API.iRet == 0)
 				{
 					// The image must be saved to srcImage first, because identification reads it
@@ -1077,37 +1071,37 @@ namespace IDC_V_Sample
 			if (API.conn)
 			{
 				this.Init();
-				int num = 1310720;
-				int num2 = 0;
-				int num3 = 0;
-				// 3 x 1310720 = 3932160 bytes. The actual width and height come back in num2 and
-				// num3.
-				byte[] array = new byte[num * 3];
-				string text = Application.StartupPath + "/Result/ir_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
-				API.iRet = API.IO_GetIDImage_Buff(2, API.iCardType, ref array[0], ref num2, ref num3);
+				int imageSize = API.IMAGEWIDTH * API.IMAGEHEIGHT;
+				int width = 0;
+				int height = 0;
+				// Three times the image size. The actual width and height come back in width and
+				// height.
+				byte[] image = new byte[imageSize * 3];
+				string irFile = Application.StartupPath + "/Result/ir_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
+				API.iRet = API.IO_GetIDImage_Buff(API.SCAN_GRAY_MODE, API.iCardType, ref image[0], ref width, ref height);
 				if (API.iRet == 0)
 				{
 					// Saved as 8-bit with the returned size, then the same buffer is passed on for
 					// identification.
-					API.IO_SaveImgFile(text, ref array[0], num2, num3, 8, 100);
+					API.IO_SaveImgFile(irFile, ref image[0], width, height, 8, 100);
 					Thread.Sleep(100);
-					API.iRet = API.IO_IdentifyCard_Buff(ref array[0], num2, num3, 2, API.iCardType, ref API.Rst);
+					API.iRet = API.IO_IdentifyCard_Buff(ref image[0], width, height, API.SCAN_GRAY_MODE, API.iCardType, ref API.Rst);
 					if (API.iRet == 0)
 					{
-						array = null;
+						image = null;
 						API.IO_Notify(100);
 						this.ShowContent();
-						this.picIR.Image = Image.FromFile(text);
+						this.picIR.Image = Image.FromFile(irFile);
 					}
 					else
 					{
-						array = null;
+						image = null;
 						this.txtInfo.Text = "IO_IdentifyCard_Buff " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 					}
 				}
 				else
 				{
-					array = null;
+					image = null;
 					this.txtInfo.Text = "IO_GetIDImage_Buff " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 				}
 			}
@@ -1174,59 +1168,59 @@ namespace IDC_V_Sample
 		//自动获取结果
 		private void threadAutoOCR()
 		{
-			int num = 0;
-			int num2 = 0;
-			string text = string.Empty;
-			string text2 = string.Empty;
-			string text3 = string.Empty;
-			string text4 = string.Empty;
+			int state = 0;
+			int lastState = 0;
+			string irFile = string.Empty;
+			string whFile = string.Empty;
+			string irHeadFile = string.Empty;
+			string whHeadFile = string.Empty;
 			for (; ; )
 			{
-				num = API.IO_GetDevTopState();
-				// A read starts only when the state changes from something else to 1. num2 holds
-				// the previous poll, so a card left in place is read once. The poll interval is
-				// 100 ms.
-				if (num == 1 && num2 == 0)
+				state = API.IO_GetDevTopState();
+				// A read starts only when the state changes from something else to 1. lastState
+				// holds the previous poll, so a card left in place is read once. The poll interval
+				// is 100 ms.
+				if (state == 1 && lastState == 0)
 				this.Invoke(new MethodInvoker(delegate
 				{
 					this.txtInfo.Text = "Start to auto recognise....\r\n";
-					string text5 = DateTime.Now.ToString("ddhhmmss");
+					string timeStamp = DateTime.Now.ToString("ddhhmmss");
 					if (this.chkIR.Checked)
 					{
-						text = Application.StartupPath + "/Result/ir_" + text5 + ".bmp";
-						text3 = Application.StartupPath + "/Result/ir_h_" + text5 + ".bmp";
+						irFile = Application.StartupPath + "/Result/ir_" + timeStamp + ".bmp";
+						irHeadFile = Application.StartupPath + "/Result/ir_h_" + timeStamp + ".bmp";
 					}
 					else
 					{
-						text = string.Empty;
-						text3 = string.Empty;
+						irFile = string.Empty;
+						irHeadFile = string.Empty;
 					}
 					if (this.chkWH.Checked)
 					{
-						text2 = Application.StartupPath + "/Result/wh_" + text5 + ".bmp";
-						text4 = Application.StartupPath + "/Result/wh_h_" + text5 + ".bmp";
+						whFile = Application.StartupPath + "/Result/wh_" + timeStamp + ".bmp";
+						whHeadFile = Application.StartupPath + "/Result/wh_h_" + timeStamp + ".bmp";
 					}
 					else
 					{
-						text2 = string.Empty;
-						text4 = string.Empty;
+						whFile = string.Empty;
+						whHeadFile = string.Empty;
 					}
 					this.txtInfo.Text += "Ready to capture image......\r\n\r\n";
-					API.iRet = API.IO_GetIDResult(API.iCardType, text, text2, text3, text4, 100, ref API.Rst);
+					API.iRet = API.IO_GetIDResult(API.iCardType, irFile, whFile, irHeadFile, whHeadFile, 100, ref API.Rst);
 					if (API.iRet == 0)
 					{
 						API.IO_Notify(100);
 						this.ShowContent();
 						if (this.chkIR.Checked)
 						{
-							this.picIR.Image = this.GetFile(text);
+							this.picIR.Image = this.GetFile(irFile);
 						}
 						if (this.chkWH.Checked)
 						{
-							this.picWH.Image = this.GetFile(text2);
+							this.picWH.Image = this.GetFile(whFile);
 							// The wh_h_ image goes to picHead, and it is loaded only when white
 							// light is checked.
-							this.picHead.Image = this.GetFile(text4);
+							this.picHead.Image = this.GetFile(whHeadFile);
 						}
 					}
 					else
@@ -1235,7 +1229,7 @@ namespace IDC_V_Sample
 					}
 				}));
 				Thread.Sleep(100);
-				num2 = num;
+				lastState = state;
 			}
 		}
 		//自动获取证件信息
@@ -1259,65 +1253,63 @@ namespace IDC_V_Sample
 		//自动获取RFID信息
 		private void threadAutoRFID()
 		{
-			int num = 0;
-			int num2 = 0;
+			int state = 0;
+			int lastState = 0;
 			for (; ; )
 			{
-				num = API.IO_GetDevTopState();
+				state = API.IO_GetDevTopState();
 				// Same edge detection as threadAutoOCR: a read happens only on a change to state
 				// 1.
-				if (num == 1)
+				if (state == 1)
 				{
-					if (num2 == 0)
+					if (lastState == 0)
 					this.Invoke(new MethodInvoker(delegate
 					{
 						this.txtInfo.Text = "Start to auto RFID ......\r\n\r\n";
-						// The auto chip read forces card type 2 and saves it. SetradioButton then
+						// The auto chip read forces card type 2 and saves it. SetCardType then
 						// reloads it from the INI file, which moves the combo to index 2 and fires
 						// its handler, writing 2 again.
 						API.iCardType = 2;
-						API.WritePrivateProfileString("Setup", "CardType", API.iCardType.ToString(), "ini\\sysSetup.ini");
-						this.SetradioButton();
-						int num3 = 0;
-						byte[] array = new byte[1024];
-						// Like the manual read, this returns a flag in num3 and a 1024-byte block,
+						API.WritePrivateProfileString("Setup", "CardType", API.iCardType.ToString(), API.FilePath);
+						this.SetCardType();
+						int fpFlag = 0;
+						byte[] fpData = new byte[1024];
+						// Like the manual read, this returns a flag in fpFlag and a 1024-byte block,
 						// printed as two 512-byte hex halves when the flag is 1.
-						API.iRet = API.IO_SSReadCard22(ref API.Rst, "picture.bmp", ref num3, ref array[0]);
+						API.iRet = API.IO_SSReadCard22(ref API.Rst, API.HeadPath, ref fpFlag, ref fpData[0]);
 						if (API.iRet == 0)
 						{
 							API.IO_Notify(100);
-							this.picHead.Image = this.GetFile("picture.bmp");
+							this.picHead.Image = this.GetFile(API.HeadPath);
 							this.ShowContent();
-							if (num3 == 1)
+							if (fpFlag == 1)
 							{
-								string text = string.Empty;
+								string hex = string.Empty;
 								for (int i = 0; i < 512; i++)
 								{
-									text = text + array[i].ToString("X2") + " ";
+									hex = hex + fpData[i].ToString("X2") + " ";
 								}
-								TextBox expr_175 = this.txtInfo;
-								expr_175.Text = string.Concat(new string[]
+								this.txtInfo.Text = string.Concat(new string[]
 								{
-                                    expr_175.Text, "\r\n\r\n", this.rm.GetString("g_info1"), "\r\n\r\n", text
+                                    this.txtInfo.Text, "\r\n\r\n", this.rm.GetString("g_info1"), "\r\n\r\n", hex
 								});
-								text = string.Empty;
-								for (int i = 512; i < array.Length; i++)
+								hex = string.Empty;
+								for (int i = 512; i < fpData.Length; i++)
 								{
-									text = text + array[i].ToString("X2") + " ";
+									hex = hex + fpData[i].ToString("X2") + " ";
 								}
-								TextBox expr_1FB = this.txtInfo;
-								expr_1FB.Text = expr_1FB.Text + "\r\n\r\n" + text;
+								this.txtInfo.Text += "\r\n\r\n" + hex;
 							}
 						}
 						else
 						{
 							this.txtInfo.Text = "IO_SSReadCard22 " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + API.iRet.ToString();
 						}
-						array = null;
+						fpData = null;
 					}));
 				}
 				Thread.Sleep(100);
-				num2 = num;
+				lastState = state;
 			}
 		}
 		//获取识别哪种类型
@@ -1374,34 +1366,34 @@ namespace IDC_V_Sample
 				API.iCardType = 18;
 				break;
 			}
-			API.WritePrivateProfileString("Setup", "CardType", API.iCardType.ToString(), "ini\\sysSetup.ini");
+			API.WritePrivateProfileString("Setup", "CardType", API.iCardType.ToString(), API.FilePath);
 		}
 		//识别证件信息
 		private void btnWHIdentify_Click(object sender, EventArgs e)
 		{
-			int num = -1;
-			string text = Application.StartupPath + "/Result/WH_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
+			int ret = -1;
+			string whFile = Application.StartupPath + "/Result/WH_" + DateTime.Now.ToString("ddhhmmss") + ".bmp";
 			this.Init();
-			// Uses the white-light image (first argument 1) with a WH_ prefix, unlike
+			// Uses the white-light image (SCAN_COLOR_MODE) with a WH_ prefix, unlike
 			// btnIdentifyFile, which uses IR.
-			num = API.IO_GetIDImage_File(1, API.iCardType, 100, text);
-			if (num == 0)
+			ret = API.IO_GetIDImage_File(API.SCAN_COLOR_MODE, API.iCardType, 100, whFile);
+			if (ret == 0)
 			{
-				num = API.IO_IdentifyCard_File(text, API.iCardType, null, ref API.Rst);
-				if (num == 0)
+				ret = API.IO_IdentifyCard_File(whFile, API.iCardType, null, ref API.Rst);
+				if (ret == 0)
 				{
 					API.IO_Notify(100);
 					this.ShowContent();
-					this.picWH.Image = Image.FromFile(text);
+					this.picWH.Image = Image.FromFile(whFile);
 				}
 				else
 				{
-					this.txtInfo.Text = "IO_IdentifyCard_File " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + num.ToString();
+					this.txtInfo.Text = "IO_IdentifyCard_File " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + ret.ToString();
 				}
 			}
 			else
 			{
-				this.txtInfo.Text = "IO_GetIDImage_File " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + num.ToString();
+				this.txtInfo.Text = "IO_GetIDImage_File " + this.rm.GetString("g_txt33") + this.rm.GetString("g_txt34") + ret.ToString();
 			}
 		}
 
