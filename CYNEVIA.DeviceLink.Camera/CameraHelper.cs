@@ -63,10 +63,9 @@ namespace CYNEVIA.DeviceLink.Camera
         
         public ResultData Start(int cameraId, int holdtime)
         {
-            ResultData reObj = new ResultData();
             // Enumerating again refreshes _cameraList, so cameraId is checked against the current
             // device order rather than an older scan.
-            reObj = GetCameraList();
+            ResultData reObj = GetCameraList();
             if (reObj.Code == (int)ResultCode.failed)//扫描摄像头失败
             {
                 return reObj;
@@ -92,7 +91,7 @@ namespace CYNEVIA.DeviceLink.Camera
             _currentVideoDevice.NewFrame += _currentVideoDevice_NewFrame;
             _currentVideoDevice.Start();
             VideoCaptureDevice device = _currentVideoDevice;
-            System.Threading.ThreadPool.QueueUserWorkItem(state => AutoStop(device, holdtime));
+            ThreadPool.QueueUserWorkItem(state => AutoStop(device, holdtime));
             reObj.Code = (int)ResultCode.success;
             reObj.Msg = "开启摄像头成功";
             return reObj;
@@ -113,15 +112,15 @@ namespace CYNEVIA.DeviceLink.Camera
         private void AutoStop(VideoCaptureDevice device, int holdtime)
         {
 
-            int wailSecond = holdtime;
+            int waitSeconds = holdtime;
             // Zero means the default of 30 seconds; for example, 5 gives five one-second sleeps
             // and then the device this Start opened stops; a camera started later keeps running.
             // A negative value skips the wait.
-            if (wailSecond == 0)
-                wailSecond = 30;
-            while (wailSecond > 0)
+            if (waitSeconds == 0)
+                waitSeconds = 30;
+            while (waitSeconds > 0)
             {  
-                wailSecond--; 
+                waitSeconds--; 
                 Thread.Sleep(1000);
             }
             if (device.IsRunning)

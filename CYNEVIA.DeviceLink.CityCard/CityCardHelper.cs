@@ -178,7 +178,7 @@ namespace CYNEVIA.DeviceLink.CityCard
             return resultData;
         }
 
-        private void citycardDevice_ReceiveRecord(Shanghai.Infomation.CityCard.ReceiveData data)
+        private void citycardDevice_ReceiveRecord(ReceiveData data)
         {
             // The device is closed on every reply, whether it succeeds or fails.
             citycardDevice.Close();//关闭交通卡

@@ -140,7 +140,7 @@ namespace CYNEVIA.Net.Socket
         {
             try
             {
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json) as T;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
             }
             catch
             {
@@ -157,14 +157,13 @@ namespace CYNEVIA.Net.Socket
                 for (var i = 0; i <= formArrs.Length - 1; i++)
                 {
                     var j = formArrs[i];
-                    var jsplit = j.IndexOf("=", System.StringComparison.Ordinal);
+                    var jsplit = j.IndexOf("=", StringComparison.Ordinal);
                     var key = j.Substring(0, jsplit);
                     var value = j.Substring(jsplit + 1, j.Length - jsplit - 1);
-                    var formValue = value;
 
                     if (key != "__VIEWSTATE")
                     {
-                        forms.Add(key, formValue);
+                        forms.Add(key, value);
                     }
                 }
 

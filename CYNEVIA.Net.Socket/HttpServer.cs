@@ -23,10 +23,10 @@ namespace CYNEVIA.Net.Socket
 
         private void LoadHandler()
         {
-            var assemblys = AppDomain.CurrentDomain.GetAssemblies();
-            for (int i = 0; i < assemblys.Length; i++)
+            var assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            for (int i = 0; i < assemblies.Length; i++)
             {
-                foreach (Type item in assemblys[i].GetTypes())
+                foreach (Type item in assemblies[i].GetTypes())
                 {
                     if (item.IsAbstract || item.GetConstructor(Type.EmptyTypes) == null)
                     {
